@@ -19,5 +19,10 @@ public class AdsManager : MonoBehaviour {
 	}
 
     public void HeuristicallyShowVideo(){
+        accumulatedVideoTime += Time.time - videoStartTime;
+        if (accumulatedVideoTime >= MAX_TIME_UNTIL_AD) {
+            UnityEngine.Advertisements.Advertisement.Show();
+            accumulatedVideoTime = 0f;
+        }
     }
 }

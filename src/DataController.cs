@@ -77,7 +77,7 @@ public class DataController : MonoBehaviour {
         PlayerPrefs.SetInt(KEY_LANGUAGE, (int)language);
     }
     
-    public bool GetBool(string key, bool defaultValue)
+    public bool GetBool(string key, bool defaultValue = false)
     {
         // Booleans are stored as 1 or 0. Any nonzero stored int reads as true.
         int val = PlayerPrefs.GetInt (key, defaultValue?1:0);
@@ -99,7 +99,7 @@ public class DataController : MonoBehaviour {
         PlayerPrefs.SetInt(key, value);
     }
     
-    public string GetString(string key, string defaultValue)
+    public string GetString(string key, string defaultValue = "")
     {
         return PlayerPrefs.GetString (key, defaultValue);
     }

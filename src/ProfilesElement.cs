@@ -43,7 +43,7 @@ public class ProfilesElement : MonoBehaviour
 		this.textName.text = this.name;
 		this.textAge.text = this.age.ToString();
 
-		if(PromotionManager.IsInPromoDays() || !PurchasingController.IsAppPurchased()){
+		if(PromotionManager.IsInPromoDays() || PurchasingController.IsAppPurchased()){
 			Destroy(lockButton);
 		}
 	}

@@ -63,7 +63,7 @@ public class PromotionManager : MonoBehaviour {
 		//If first time opening ->
 		if ( GameController.dataController.GetBool(KEY_FIRST_APP_TIME, true) ) {
 			
-			bool val = GameController.dataController.GetBool(KEY_FIRST_APP_TIME, false);
+			GameController.dataController.SetBool(KEY_FIRST_APP_TIME, false);
 
 			//Retrieve string value representing the actual date
 			string date = System.DateTime.Now.ToString();

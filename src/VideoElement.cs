@@ -214,7 +214,7 @@ public class VideoElement : MonoBehaviour, IYoutubePreviewLoader
         switch (elementType)
         {
             case ELEMENT_TYPE.VIDEO:
-                VideoController.s_instance.SendVideoView(youtubeID);
+                StartCoroutine(VideoController.s_instance.SendVideoView(youtubeID));
                 VideoWaiterController.s_instance.ShowLoading(true);
                 System.Action endVideoCallback = null;
                
@@ -222,6 +222,7 @@ public class VideoElement : MonoBehaviour, IYoutubePreviewLoader
                 if (MainMenuController.s_instance != null)
                 {
                     endVideoCallback = MainMenuController.s_instance.Callback_FinishBelvanorVideo;
+                    MainMenuController.s_instance.OnStartBelvanorVideo();
                 }
                 BelvanorVideoPlayer.LoadMovie(youtubeID, BelvanorVideoPlayer.VIDEO_TYPE.YOUTUBE, endVideoCallback);
                 VideoWaiterController.s_instance.ShowLoading(false);

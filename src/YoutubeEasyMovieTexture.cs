@@ -15,5 +15,8 @@ public class YoutubeEasyMovieTexture : MonoBehaviour
 
     public void LoadYoutubeInTexture()
     {
+        MediaPlayerCtrl mediaPlayer = GetComponent<MediaPlayerCtrl>();
+        mediaPlayer.Load(YoutubeVideo.Instance.RequestVideo(youtubeVideoIdOrUrl, 360));
+        mediaPlayer.Play();
     }
 }

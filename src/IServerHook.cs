@@ -1,0 +1,7 @@
+// Written from what its implementers and callers use.
+using UnityEngine;
+
+public interface IServerHook {
+	void OnServerDataRetrieved();
+	void OnServerDataRetrievedForCache();
+}

@@ -1,0 +1,9 @@
+// Written from what its implementers and callers use.
+using UnityEngine;
+
+public interface IYoutubePreviewLoader {
+	void OnThumbnailDownload(Sprite sprite);
+	void OnAvatarDownload(Sprite sprite);
+	void SetTitleAndDuration(string title, string duration);
+	void SetTitleAndNumberOfVideos(string title, string number);
+}

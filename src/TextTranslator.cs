@@ -1,0 +1,12 @@
+// Written from its callers: a Text filled from TextController by key.
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TextTranslator : MonoBehaviour {
+
+    public string textKey = string.Empty;
+
+    void Start () {
+        GetComponent<Text>().text = GameController.textController.GetText(textKey);
+    }
+}
