@@ -32,19 +32,22 @@ public static class Program
 		}) { IsBackground = true }.Start();
 		while (!Engine.QuitRequested)
 		{
-			if (lines.TryTake(out var line, 33))
+			try
 			{
-				if (line.Trim() == "quit") break;
-				try { Run(line.Trim()); }
-				catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
-				for (int i = 0; i < 3 && !Engine.QuitRequested; i++) Frame();
+				if (lines.TryTake(out var line, 33))
+				{
+					if (line.Trim() == "quit") break;
+					Run(line.Trim());
+					for (int i = 0; i < 3 && !Engine.QuitRequested; i++) Frame();
+				}
+				else if (lines.IsCompleted) break;
+				else Frame();
 			}
-			else if (lines.IsCompleted) break;
-			else Frame();
+			catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
 		}
 	}
 
-	static void Frame()
+	public static void Frame()
 	{
 		if (touching || touchEnded)
 		{
@@ -55,14 +58,15 @@ public static class Program
 		Engine.Frame();
 	}
 
-	static void Run(string line)
+	public static void Run(string line)
 	{
-		if (line.Length == 0 || line.StartsWith("#")) return;
+		if (line.Contains('#')) line = line.Substring(0, line.IndexOf('#')).Trim();
+		if (line.Length == 0) return;
 		var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		switch (w[0])
 		{
 			case "show":
-				Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", time " + Time.time.ToString("0.0"));
+				Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", time " + Time.time.ToString("0.0", CultureInfo.InvariantCulture));
 				foreach (var root in Engine.Roots()) Show(root.transform, 0);
 				break;
 			case "tap":
@@ -111,7 +115,7 @@ public static class Program
 	}
 
 	// Stands in for the input module's move event: the selection follows the selectable's navigation, else the nearest
-	// interactable selectable in that direction, as Unity's automatic navigation picks it.
+	// interactable selectable that way on the same canvas root, as Unity's automatic navigation picks it.
 	static void Move(int x, int y)
 	{
 		var from = EventSystem.current?.currentSelectedGameObject?.GetComponent<Selectable>();
@@ -123,7 +127,7 @@ public static class Program
 		{
 			Vector2 d = Pos(s.transform) - Pos(from.transform);
 			float dot = x * d.x + y * d.y, score = dot / (d.x * d.x + d.y * d.y);
-			if (s == from || dot <= 0 || !s.IsInteractable() || !s.isActiveAndEnabled || score <= best) continue;
+			if (s == from || s.transform.root != from.transform.root || dot <= 0 || !s.IsInteractable() || !s.isActiveAndEnabled || score <= best) continue;
 			best = score;
 			next = s;
 		}
@@ -138,7 +142,7 @@ public static class Program
 	}
 
 	// PATH is a slash path from a root object, e.g. MainMenu/Categories/Learn; a number picks a child by its index.
-	static GameObject Find(string path)
+	public static GameObject Find(string path)
 	{
 		var parts = path.Split('/');
 		foreach (var root in Engine.Roots().Where(r => r.name == parts[0]).Reverse())
@@ -219,7 +223,7 @@ public static class Program
 		var scroll = go.GetComponent<ScrollRect>();
 		if (scroll != null && scroll.vertical) s.Append(" v=" + scroll.verticalNormalizedPosition.ToString("0.00", CultureInfo.InvariantCulture));
 		var group = go.GetComponent<CanvasGroup>();
-		if (group != null && (group.alpha < 1 || !group.interactable)) s.Append(" alpha=" + group.alpha + (group.interactable ? "" : " noninteractable"));
+		if (group != null && (group.alpha < 1 || !group.interactable)) s.Append(" alpha=" + group.alpha.ToString(CultureInfo.InvariantCulture) + (group.interactable ? "" : " noninteractable"));
 		var animator = go.GetComponent<Animator>();
 		if (animator != null)
 		{

@@ -492,6 +492,13 @@ public class MainMenuController : MonoBehaviour, IServerHook, IParentalGateCallb
 		ParentalGateController.s_instance.OpenParentalGate(this);
 	}
 
+	public void InitCursor()
+	{
+		VideoElement[] allVideos = scroll.content.GetComponentsInChildren<VideoElement>();
+		// Selects the first video of the row.
+		if (allVideos.Length > 0) allVideos[0].GetComponent<Selectable>().Select();
+	}
+
 	public void InitCursorParentalGate()
 	{
 		Button[] allButtons = ParentalGateController.s_instance.transform.Find("Canvas/Gate/Buttons").GetComponentsInChildren<Button>();

@@ -610,6 +610,9 @@ public class VideoController : MonoBehaviour {
                if (!isHour && !isMinute ) {
                   timeStr +="0:00:";
                }
+               if (token.Length == 2) {
+                  timeStr += "0";
+               }
                for (int i = 0; i < token.Length-1; i++){
                   timeStr += token[i];
                }
