@@ -36,6 +36,7 @@ public static partial class Scenes
 		menu.categoryHandmade = categories[3];
 		menu.categoryFavorites = categories[4];
 		menu.parentalButton = Btn(root, "Parental", menu.OnClickParentalMenu);
+		menu.parentalButton.gameObject.AddComponent<MainMenuCursorSpy>();
 		At(menu.scroll, -800, -100);
 		At(bar, 0, 420);
 		Lay(bar, -600, 0, 300, 0);
@@ -47,7 +48,6 @@ public static partial class Scenes
 		Library();
 		var buy = Popups();
 		Purchasing(buy);
-		Go(null, "TimerController").AddComponent<TimerController>();
 	}
 
 	static void Gate()
@@ -66,6 +66,7 @@ public static partial class Scenes
 			int index = i;
 			gate.sprites[i] = Spr(Words[i]);
 			gate.buttonImages[i] = Btn(buttons, "Button" + i, () => gate.ClickButton(index)).GetComponent<Image>();
+			gate.buttonImages[i].gameObject.AddComponent<MainMenuCursorSpy>();
 		}
 		Lay(buttons, -300, 200, 300, -200, 3);
 		gate.passwordTextUI = Txt(container, "Words");
@@ -92,6 +93,7 @@ public static partial class Scenes
 		{
 			int index = i;
 			menu.buttons[i] = Btn(tabs, names[i], () => menu.SelectContent(index), keys[i]);
+			menu.buttons[i].gameObject.AddComponent<MainMenuCursorSpy>();
 			menu.contents[i] = Go(contentsRoot, names[i]);
 		}
 		var c = menu.contents;
@@ -138,7 +140,7 @@ public static partial class Scenes
 		for (int i = 0; i < codes.Length; i++)
 		{
 			int id = i + 1;
-			Btn(c[4], codes[i], () => languages.ChangeLanguage(id), null, codes[i]);
+			Btn(c[4], codes[i], () => languages.ChangeLanguage(id), null, codes[i]).gameObject.AddComponent<MainMenuCursorSpy>();
 		}
 		Lay(c[4], -375, 0, 150, 0);
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -12,7 +11,7 @@ using UnityEngine.EventSystems;
 
 public static class Program
 {
-	const string Usage = "commands: show | tap PATH | call PATH Component.Method [args] | type PATH TEXT | slide PATH VALUE | drag PATH DX DY | key NAME"
+	const string Usage = "commands: show | tap PATH | down PATH | up PATH | type PATH TEXT | slide PATH VALUE | drag PATH DX DY | key NAME"
 		+ " | touch down|move X Y | touch up | axis NAME VALUE | wait SECONDS | quit";
 
 	static bool touching, touchBegan, touchEnded;
@@ -74,8 +73,11 @@ public static class Program
 				Engine.SetTouches(new Touch { position = touchAt, phase = TouchPhase.Began });
 				Engine.Tap(tapped);
 				break;
-			case "call":
-				Call(Find(w[1]), w[2], w.Skip(3).ToArray());
+			case "down":
+				Pointer(Find(w[1]), true);
+				break;
+			case "up":
+				Pointer(Find(w[1]), false);
 				break;
 			case "type":
 				var field = Find(w[1]).GetComponent<InputField>();
@@ -159,25 +161,20 @@ public static class Program
 		throw new Exception("no object at " + path);
 	}
 
-	// Calls a method of one component by name, as a scene event wired to it would, with the arguments parsed to its parameters.
-	static void Call(GameObject go, string target, string[] args)
+	// A finger held on the object (down) or lifted from it (up): its pointer down or up handlers.
+	static void Pointer(GameObject go, bool down)
 	{
-		var parts = target.Split('.');
-		var component = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0]) ?? throw new Exception("no " + parts[0] + " on " + go.name);
-		var method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-			.FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Length == args.Length) ?? throw new Exception("no " + target + " with " + args.Length + " arguments");
-		var values = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i])
-			: Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-		method.Invoke(component, values);
+		var data = new PointerEventData(EventSystem.current);
+		if (down) foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+		else foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
 	}
 
 	// A finger on the slider: pointer down, the value moved, pointer up.
 	static void Slide(GameObject go, float value)
 	{
-		var data = new PointerEventData(EventSystem.current);
-		foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+		Pointer(go, true);
 		go.GetComponent<Slider>().value = value;
-		foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+		Pointer(go, false);
 	}
 
 	// A finger dragged across a scroll view: begin, one move of that delta, end.

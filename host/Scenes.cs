@@ -45,6 +45,8 @@ public static partial class Scenes
 		Txt(canvas, "Toast", "exit-toast").gameObject.SetActive(false);
 		game.AddComponent<GameController>();
 		Go(null, "VideoController").AddComponent<VideoController>();
+		Go(null, "TimerController").AddComponent<TimerController>();
+		if (Object.FindObjectOfType<VideoWaiterController>() != null) return;
 		var waiter = Root("VideoWaiterController");
 		var w = waiter.gameObject.AddComponent<VideoWaiterController>();
 		w.loading = Txt(waiter, "Loading", "loading").gameObject;

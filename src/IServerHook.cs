@@ -1,4 +1,3 @@
-// Written from what its implementers and callers use.
 using UnityEngine;
 
 public interface IServerHook {

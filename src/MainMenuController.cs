@@ -416,7 +416,7 @@ public class MainMenuController : MonoBehaviour, IServerHook, IParentalGateCallb
 		float posView = Mathf.Abs(scroll.content.anchoredPosition.x);
 
 		// Check in which button it is selected
-		int selected = categoryIcons.Length-1; // auto select the last one
+		int selected = 0; // the last category with videos that the view has reached
 		for (int i = 0; i < categoryIcons.Length; i++)
 		{
 			if (firstCategElements[i] == null)
@@ -427,12 +427,12 @@ public class MainMenuController : MonoBehaviour, IServerHook, IParentalGateCallb
 			RectTransform rectTrans = firstCategElements[i];
 			float elementTolerance = rectTrans.sizeDelta.x * 0.666f; // 2/3
 			// A category counts as reached once the view is within two thirds of the marker width
-			// of it; the first marker not yet reached selects the one before it.
+			// of it; the first marker not yet reached ends the search.
 			if (posView <= GetVideoPosition(rectTrans) - elementTolerance)
 			{
-				selected = i-1;
 				break;
 			}
+			selected = i;
 		}
 
 		// Clamp the selected

@@ -1,4 +1,3 @@
-// Written from its callers: the saved profiles, and the Profiles scene's list of cards.
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -66,7 +66,7 @@ public class PromotionManager : MonoBehaviour {
 			GameController.dataController.SetBool(KEY_FIRST_APP_TIME, false);
 
 			//Retrieve string value representing the actual date
-			string date = System.DateTime.Now.ToString();
+			string date = System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
 			//Store value in local device
 			GameController.dataController.SetString(KEY_FIRST_TIME_DATE, date);
@@ -76,7 +76,7 @@ public class PromotionManager : MonoBehaviour {
 		string storedString = GameController.dataController.GetString(KEY_FIRST_TIME_DATE, "-");
 
 		//Convert string to date
-		DateTime firstDatetime = System.Convert.ToDateTime(storedString);
+		DateTime firstDatetime = System.Convert.ToDateTime(storedString, System.Globalization.CultureInfo.InvariantCulture);
 		DateTime actualTime = System.DateTime.Now;
 		HOURS_SINCE_FIRST_OPEN = (float)(actualTime- firstDatetime).TotalHours;
 

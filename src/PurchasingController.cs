@@ -1,4 +1,3 @@
-// Written from its callers: the saved purchase flag, the buy popup and the store's price texts.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,7 +20,6 @@ public class PurchasingController : MonoBehaviour {
 	private void Awake(){
 		s_instance = this;
 		transactionManager = GetComponent<IAPTransactionManager>();
-		if (transactionManager == null) transactionManager = gameObject.AddComponent<IAPTransactionManager>();
 	}
 
 	private void Start(){

@@ -1,4 +1,3 @@
-// Written from its caller: an Image tinted with the star popup's theme colour.
 using UnityEngine;
 using UnityEngine.UI;
 

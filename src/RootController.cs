@@ -1,4 +1,3 @@
-// Written from its callers: the scene stack and the main menu's flags.
 using UnityEngine;
 using System.Collections.Generic;
 

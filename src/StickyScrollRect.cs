@@ -75,6 +75,7 @@ public class StickyScrollRect : ScrollRect {
 	private void SetDesiredPositionToSection(int section, bool instant)
 	{
 		float sectionSize = 1f / (size - 1);
+		section = Mathf.Clamp (section, 0, size - 1);
 		
 		// The ends get exact 0 and 1 instead of a product that may round, so the equality check in
 		// Update can settle.

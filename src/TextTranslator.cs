@@ -1,4 +1,3 @@
-// Written from its callers: a Text filled from TextController by key.
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-// Written from its callers: the parental menu's countdown to the can't-close gate.
 using UnityEngine;
 
 /// <summary>

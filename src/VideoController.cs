@@ -619,8 +619,12 @@ public class VideoController : MonoBehaviour {
                break;
             }
          }
-         // With no seconds token, "00" closes the trailing ":" left by the hour or minute part.
+         // With no seconds token, "00" closes the trailing ":" left by the hour or minute part,
+         // after the minutes that an hour alone lacks.
          if (!isSecond) {
+            if (isHour && !isMinute) {
+               timeStr += "00:";
+            }
             timeStr += "00";
          }
       }

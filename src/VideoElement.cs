@@ -218,7 +218,7 @@ public class VideoElement : MonoBehaviour, IYoutubePreviewLoader
                 VideoWaiterController.s_instance.ShowLoading(true);
                 System.Action endVideoCallback = null;
                
-                // The main menu, when present, is called back when the video ends.
+                // The main menu, when present, is told when the video starts and called back when it ends.
                 if (MainMenuController.s_instance != null)
                 {
                     endVideoCallback = MainMenuController.s_instance.Callback_FinishBelvanorVideo;

@@ -1,4 +1,4 @@
-// One test per job in JOBS.md, through the scenes as host/ builds them, against the backend stand-in.
+// One short test a job, J01 to J25, named after the job, through the scenes as host/ builds them, against the backend stand-in.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -83,14 +83,29 @@ public class JobTests : World
 		Assert.Equal(Color.red, Get<Text>("MainMenu/Categories/Songs/Text").color);
 		Assert.Equal(Color.white, Get<Image>("MainMenu/Categories/Learn/Icon").color);
 		Assert.Equal("SONGS", Analytics.events.Single(e => e.Key == "CATEGORY").Value["CATEGORY"]);
+
+		Start();
+		Seed(V("vidSongs001", "songs"), V("vidCraft001", "handmade"));
+		Load("MainMenu");
+		Tap("MainMenu/Categories/Handmade");
+		Wait(2);
+		Assert.Equal(Color.red, Get<Image>("MainMenu/Categories/Handmade/Icon").color);
 	}
 
 	[Fact]
 	public void J05_AVideoPlaysWithItsControlsAndEndsWithTheCallback()
 	{
 		Load("MainMenu");
-		Tap(Content + "vidLearn001");
+		Wait(31);
+		Tap(Content + "vidSongs001");
 		var player = BelvanorVideoPlayer.Instance;
+		Wait(1);
+		Engine.SetTouches(new Touch());
+		Engine.Frame();
+		Tap(player.transform.Find("Controls/Panel/Close").gameObject);
+		Assert.False(player.gameObject.activeSelf);
+		Assert.Equal(0, UnityEngine.Advertisements.Advertisement.shownCount);
+		Tap(Content + "vidLearn001");
 		Assert.True(player.isPlaying());
 		Assert.Single(Got("POST admin.videoserver.example /api/videos/viewvideo id=vidLearn001"));
 		Assert.Equal(0, player.videoControlsPanel.alpha);
@@ -236,7 +251,15 @@ public class JobTests : World
 		Wait(1);
 		Assert.NotSame(before, MainMenuController.s_instance);
 		Assert.False(On("ParentalGate/Canvas/Gate"));
-		Wait(60);
+		Tap(Content + "UChappyPlaytimeFriends01");
+		Wait(1);
+		Tap(Go("Channel/Scroll/Content").GetComponentsInChildren<VideoElement>().First(v => v.youtubeID == "vidPlay0001").gameObject);
+		var media = BelvanorVideoPlayer.Instance.GetComponentInChildren<MediaPlayerCtrl>();
+		Wait(57);
+		Assert.Equal(MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING, media.GetCurrentState());
+		Wait(2);
+		Assert.Equal(MediaPlayerCtrl.MEDIAPLAYER_STATE.NOT_READY, media.GetCurrentState());
+		Assert.Equal("MainMenu", Scene);
 		Assert.True(On("ParentalGate/Canvas/Gate"));
 		Assert.False(On("ParentalGate/Canvas/Gate/Close"));
 	}
@@ -459,6 +482,7 @@ public class JobTests : World
 		Tap("MainMenu/Parental");
 		Wait(0.5f);
 		Assert.Same(Go("ParentalGate/Canvas/Gate/Buttons/Button0"), EventSystem.current.currentSelectedGameObject);
+		Assert.Contains(Object.FindObjectsOfType<InputCursor>(), c => c.transform.parent == Go("ParentalGate/Canvas/Gate/Buttons/Button0").transform);
 		Engine.PressKey(KeyCode.JoystickButton0);
 		Wait(0.2f);
 		Assert.False(On("ParentalGate/Canvas/Gate"));
@@ -470,6 +494,7 @@ public class JobTests : World
 		Wait(1);
 		Assert.IsType<ParentalMenuState>(state());
 		Assert.Same(Go(Menu + "Tabs/Timer"), EventSystem.current.currentSelectedGameObject);
+		Assert.Contains(Object.FindObjectsOfType<InputCursor>(), c => c.transform.parent == Go(Menu + "Tabs/Timer").transform);
 		Swipe("Vertical", -0.5f);
 		Assert.True(On(Menu + "Contents/Timer"));
 		Go(Menu + "Tabs/Language").GetComponent<Selectable>().Select();

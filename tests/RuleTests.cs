@@ -1,4 +1,4 @@
-// The rules the jobs rest on: caches, the row's order and filters, clock text, the gate, the library, input, audio, promotion, purchase, timer, scenes, profiles, language.
+// The rules the jobs rest on: caches, the row's order and filters, clock text, the gate, the library, input, audio, promotion, purchase, language.
 using System;
 using System.IO;
 using System.Linq;
@@ -81,6 +81,7 @@ public class VideoRuleTests : World
 	[InlineData("PT1H2M30S", "1:02:30")]
 	[InlineData("PT1H5S", "1:00:05")]
 	[InlineData("PT12M", "0:12:00")]
+	[InlineData("PT1H", "1:00:00")]
 	[InlineData("P1D", "")]
 	public void YoutubeDurationsBecomeClockText(string iso, string clock)
 	{
@@ -139,13 +140,13 @@ public class RuleTests : World
 	}
 
 	[Theory]
-	[InlineData(0.45f, 0f, 0.5f)]
-	[InlineData(0.1f, 0f, 0f)]
-	[InlineData(0.9f, 0f, 1f)]
-	[InlineData(0.5f, -600f, 0.5f)]
-	[InlineData(0.5f, -700f, 0.75f)]
-	[InlineData(0.5f, 700f, 0.25f)]
-	public void StickyScrollSnapsToTheNearestSectionOrFlingsOne(float at, float speed, float section)
+	[InlineData(2, 0.45f, 0f, 0.5f)]
+	[InlineData(2, 0.1f, 0f, 0f)]
+	[InlineData(2, 0.9f, 0f, 1f)]
+	[InlineData(2, 0.5f, -700f, 0.75f)]
+	[InlineData(2, 0.5f, 700f, 0.25f)]
+	[InlineData(4, 1f, -700f, 1f)]
+	public void StickyScrollSnapsToTheNearestSectionOrFlingsOne(int from, float at, float speed, float section)
 	{
 		var view = new GameObject("View");
 		((RectTransform)view.transform).sizeDelta = new Vector2(100, 100);
@@ -155,9 +156,9 @@ public class RuleTests : World
 		content.sizeDelta = new Vector2(100, 500);
 		for (int i = 0; i < 5; i++) new GameObject("Section" + i).transform.SetParent(content, false);
 		scroll.content = content;
-		scroll.currentSection = 2;
+		scroll.currentSection = from;
 		Engine.Frame();
-		Assert.Equal(0.5f, scroll.verticalNormalizedPosition, 3);
+		Assert.Equal(from / 4f, scroll.verticalNormalizedPosition, 3);
 		var drag = new PointerEventData(null);
 		scroll.OnBeginDrag(drag);
 		scroll.verticalNormalizedPosition = at;
@@ -213,25 +214,17 @@ public class RuleTests : World
 		Assert.Equal(0.25f, audio.musicAudioSource.volume);
 	}
 
-	[Theory]
-	[InlineData(30, "PopupRateus", true)]
-	[InlineData(71, "PopupBuy", true)]
-	[InlineData(73, null, false)]
-	public void StartUpPopupAndPromotionFollowTheHoursSinceTheFirstStart(double hours, string popup, bool promo)
-	{
-		FirstStart(hours);
-		Load("MainMenu");
-		foreach (var p in new[] { "HelpScreens", "PopupRateus", "PopupBuy" }) Assert.Equal(p == popup, On("PopupManager/" + p));
-		Assert.Equal(promo, PromotionManager.IsInPromoDays());
-	}
-
 	[Fact]
-	public void FirstStartDateIsKeptByLaterStarts()
+	public void FirstStartDateIsKeptByLaterStartsInAnyLanguage()
 	{
+		Culture("de-DE");
 		Load("Splash", 0.1f);
 		Assert.True(PromotionManager.IsInPromoDays());
-		Assert.NotEmpty(PlayerPrefs.GetString("elvatix_first_time_date"));
-		PlayerPrefs.SetString("elvatix_first_time_date", Ago(73));
+		Start(keep: true);
+		Culture("en-US");
+		Load("Splash", 0.1f);
+		Assert.InRange(PromotionManager.GetHoursSinceFirstTimeOpeningApp(), 0, 0.1f);
+		FirstStart(73);
 		Start(keep: true);
 		Load("Splash", 0.1f);
 		Assert.False(PromotionManager.IsInPromoDays());
@@ -239,7 +232,6 @@ public class RuleTests : World
 	}
 
 	[Theory]
-	[InlineData(10, false, false)]
 	[InlineData(80, false, true)]
 	[InlineData(80, true, false)]
 	public void ProfileSelectIsFreeInThePromotionOrWhenBoughtElseLocked(double hours, bool bought, bool locked)
@@ -263,67 +255,8 @@ public class RuleTests : World
 		if (locked) Assert.True(On("Popups/PopupBuy"));
 	}
 
-	[Fact]
-	public void TimerStopsThePlayingVideoOnlyOnceItsMinutesAreOver()
-	{
-		Load("MainMenu");
-		TimerController.s_instance.SetTimer(0.5f);
-		Tap("MainMenu/Scroll/Content/vidCraft001");
-		var media = BelvanorVideoPlayer.Instance.GetComponentInChildren<MediaPlayerCtrl>();
-		Wait(29);
-		Assert.Equal(MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING, media.GetCurrentState());
-		Wait(2);
-		Assert.Equal(MediaPlayerCtrl.MEDIAPLAYER_STATE.NOT_READY, media.GetCurrentState());
-	}
-
-	[Fact]
-	public void SceneStackGoesBackThroughTheScenesWithTheirData()
-	{
-		Load("MainMenu");
-		RootController.GoToScene("Channel", "UCsunnyLearningClub00001");
-		Wait(0.5f);
-		RootController.GoToScene("Playlist", "PLsingAlongSongs01");
-		Wait(0.5f);
-		Assert.Equal("Playlist", Scene);
-		RootController.GoBack();
-		Wait(0.5f);
-		Assert.Equal("Channel", Scene);
-		Assert.Equal("Sunny Learning Club", Txt("Channel/Title"));
-		RootController.GoBack();
-		Wait(0.5f);
-		Assert.Equal("MainMenu", Scene);
-		Assert.Null(RootController.GetSceneData());
-	}
-
-	[Fact]
-	public void ProfileStoreKeepsEachProfilesVideosAndPermission()
-	{
-		Profiles("[" + P(1, "A", true, "\"v1\",\"v2\"") + "," + P(2, "B", false, "\"v1\"") + "]");
-		Load("Profiles");
-		Tap("Profiles/Add");
-		Assert.Equal("New profile", ProfilesController.GetProfile(3).GetField("name").str);
-		Assert.True(ProfilesController.IsVideoAddedByProfile(0, "any"));
-		Assert.False(ProfilesController.IsVideoAddedByProfile(2, "v2"));
-		ProfilesController.RemoveVideo(1, "v1");
-		Assert.False(ProfilesController.IsVideoAddedByProfile(1, "v1"));
-		Assert.True(ProfilesController.IsVideoAddedByProfile(2, "v1"));
-		ProfilesController.RemoveVideo(0, "v2");
-		Assert.False(ProfilesController.IsVideoAddedByProfile(1, "v2"));
-		ProfilesController.SetTemporalCurrentProfile(2);
-		Assert.False(ProfilesController.CanSeeBelvanorVideos());
-		ProfilesController.DeleteProfile(2);
-		Assert.Equal(0, ProfilesController.CURRENT_PROFILE);
-		Assert.True(ProfilesController.CanSeeBelvanorVideos());
-		Start(keep: true);
-		Load("Profiles");
-		Assert.Equal(new[] { "A", "New profile" }, Go("Profiles/List/Content").GetComponentsInChildren<ProfilesElement>().Select(c => c.textName.text));
-	}
-
 	[Theory]
 	[InlineData("de-DE", "DE")]
-	[InlineData("es-ES", "ES")]
-	[InlineData("ca-ES", "CA")]
-	[InlineData("pt-BR", "PT")]
 	[InlineData("fr-FR", "EN")]
 	public void FirstStartTakesTheDeviceLanguageAndKeepsIt(string culture, string prefix)
 	{

@@ -129,7 +129,7 @@ public abstract class World : IDisposable
 	protected static void FirstStart(double hoursAgo)
 	{
 		PlayerPrefs.SetInt("elvatix_first_time_opening_app", 0);
-		PlayerPrefs.SetString("elvatix_first_time_date", Ago(hoursAgo));
+		PlayerPrefs.SetString("elvatix_first_time_date", DateTime.Now.AddHours(-hoursAgo).ToString(CultureInfo.InvariantCulture));
 	}
 
 	// A fresh cached video list, so the main menu answers from it.

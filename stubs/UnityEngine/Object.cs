@@ -176,8 +176,11 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            var list = new List<T>();
-            Collect(this, includeInactive, list);
+            var list = new List<T>(components.OfType<T>());
+            foreach (Transform child in transform)
+            {
+                Collect(child.gameObject, includeInactive, list);
+            }
             return list.ToArray();
         }
 
