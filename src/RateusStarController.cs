@@ -57,12 +57,12 @@ public class RateusStarController : MonoBehaviour
             return;
 
         if (System.String.IsNullOrEmpty(PlayerPrefs.GetString(KEY_FIRST_DATE, System.String.Empty)))
-            PlayerPrefs.SetString(KEY_FIRST_DATE, System.DateTime.Now.ToString());
+            PlayerPrefs.SetString(KEY_FIRST_DATE, System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
         // Determine time differences
         System.DateTime newDateNow = System.DateTime.Now;
-        System.DateTime firstDate = System.Convert.ToDateTime(PlayerPrefs.GetString(KEY_FIRST_DATE, "01/01/1990 10:10:10"));
-        System.DateTime lastShown = System.Convert.ToDateTime(PlayerPrefs.GetString(KEY_LAST_DATE, "01/01/1990 10:10:10"));
+        System.DateTime firstDate = System.Convert.ToDateTime(PlayerPrefs.GetString(KEY_FIRST_DATE, "01/01/1990 10:10:10"), System.Globalization.CultureInfo.InvariantCulture);
+        System.DateTime lastShown = System.Convert.ToDateTime(PlayerPrefs.GetString(KEY_LAST_DATE, "01/01/1990 10:10:10"), System.Globalization.CultureInfo.InvariantCulture);
         System.TimeSpan firstPlayTimeSpan = newDateNow - firstDate;
         System.TimeSpan lastPlayTimeSpan = newDateNow - lastShown;
 

@@ -380,7 +380,7 @@ public class JobTests : World
 	[Fact]
 	public void J18_StarRatingOpensAfterItsHeadstartAndSendsToStoreOrMail()
 	{
-		PlayerPrefs.SetString("rateus-star-first-date", Ago(30));
+		PlayerPrefs.SetString("rateus-star-first-date", InvariantAgo(30));
 		Load("MainMenu");
 		Assert.True(On("RateusStar/Popup"));
 		Assert.Equal(RateusStarController.Instance.themeColor, Get<Image>("RateusStar/Popup/Header").color);

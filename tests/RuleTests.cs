@@ -215,20 +215,27 @@ public class RuleTests : World
 	}
 
 	[Fact]
-	public void FirstStartDateIsKeptByLaterStartsInAnyLanguage()
+	public void FirstStartDatesAreKeptByLaterStartsInAnyLanguage()
 	{
-		Culture("de-DE");
-		Load("Splash", 0.1f);
-		Assert.True(PromotionManager.IsInPromoDays());
-		Start(keep: true);
 		Culture("en-US");
 		Load("Splash", 0.1f);
-		Assert.InRange(PromotionManager.GetHoursSinceFirstTimeOpeningApp(), 0, 0.1f);
-		FirstStart(73);
+		Assert.True(PromotionManager.IsInPromoDays());
+		Load("MainMenu");
 		Start(keep: true);
+		Culture("ar-SA");
+		Load("Splash", 0.1f);
+		Assert.InRange(PromotionManager.GetHoursSinceFirstTimeOpeningApp(), 0, 0.1f);
+		Load("MainMenu");
+		Assert.False(On("RateusStar/Popup"));
+		FirstStart(73);
+		PlayerPrefs.SetString("rateus-star-first-date", InvariantAgo(30));
+		Start(keep: true);
+		Culture("de-DE");
 		Load("Splash", 0.1f);
 		Assert.False(PromotionManager.IsInPromoDays());
 		Assert.InRange(PromotionManager.GetHoursSinceFirstTimeOpeningApp(), 72.9f, 73.1f);
+		Load("MainMenu");
+		Assert.True(On("RateusStar/Popup"));
 	}
 
 	[Theory]

@@ -70,6 +70,7 @@ public abstract class World : IDisposable
 	protected static string Scene => SceneManager.GetActiveScene().name;
 	protected static List<string> Events => Analytics.events.Select(e => e.Key).ToList();
 	protected static string Ago(double hours) => DateTime.Now.AddHours(-hours).ToString();
+	protected static string InvariantAgo(double hours) => DateTime.Now.AddHours(-hours).ToString(CultureInfo.InvariantCulture);
 	protected static void Culture(string name) => CultureInfo.CurrentCulture = new CultureInfo(name);
 	protected static void Wait(float seconds) => Engine.Wait(seconds);
 	protected List<string> Got(string part) => server.Received.Skip(mark).Where(l => l.Contains(part)).ToList();
@@ -129,7 +130,7 @@ public abstract class World : IDisposable
 	protected static void FirstStart(double hoursAgo)
 	{
 		PlayerPrefs.SetInt("elvatix_first_time_opening_app", 0);
-		PlayerPrefs.SetString("elvatix_first_time_date", DateTime.Now.AddHours(-hoursAgo).ToString(CultureInfo.InvariantCulture));
+		PlayerPrefs.SetString("elvatix_first_time_date", InvariantAgo(hoursAgo));
 	}
 
 	// A fresh cached video list, so the main menu answers from it.
