@@ -7,6 +7,7 @@ public class BelvanorVideoSlider : MonoBehaviour
     private Slider timeSlider;
     private string videoID;
     private bool isMovingSeekHandle = false;
+    private float seekHandleValue;
 
     void Start()
     {
@@ -49,11 +50,13 @@ public class BelvanorVideoSlider : MonoBehaviour
     public void OnPointerEnter()
     {
         isMovingSeekHandle = true;
+        seekHandleValue = timeSlider.value;
     }
 
     public void OnPointerExit()
     {
-        belvanorVideoPlayer.Seek(timeSlider.value);
+        if (timeSlider.value != seekHandleValue)
+            belvanorVideoPlayer.Seek(timeSlider.value);
         isMovingSeekHandle = false;
     }
 }

@@ -40,7 +40,7 @@ public class LanguageChoiceState : MonoBehaviour, IState {
 	}
 
 	public void OkCLick(){
-		// Requires a selected object in the EventSystem.
+		if (EventSystem.current.currentSelectedGameObject == null) return;
 		Button button = EventSystem.current.currentSelectedGameObject.GetComponent<Button> ();
 
 		if (button != null) {

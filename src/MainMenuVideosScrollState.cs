@@ -42,6 +42,7 @@ public class MainMenuVideosScrollState : MonoBehaviour, IState {
 	}
 
 	public void OkCLick(){
+		if (EventSystem.current.currentSelectedGameObject == null) return;
 		Button button = EventSystem.current.currentSelectedGameObject.GetComponent<Button> ();
 		
 		if (button != null) {

@@ -84,7 +84,7 @@ public class ParentalGateController : MonoBehaviour {
 	}
 
 	public void ClickButton(int index) {
-		if (this.passwordIndex > this.password.Length) {
+		if (this.passwordIndex >= this.password.Length) {
 			return;
 		}
 

@@ -39,6 +39,7 @@ public class ParentalGateState : IState {
 	}
 
 	public void OkCLick(){
+		if (EventSystem.current.currentSelectedGameObject == null) return;
 		Button button = EventSystem.current.currentSelectedGameObject.GetComponent<Button> ();
 
 		button.onClick.Invoke ();

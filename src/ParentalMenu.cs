@@ -235,7 +235,12 @@ public class ParentalMenu : MonoBehaviour
 		WWW www = new WWW(url, jsonByte);
 		yield return www;
 
-		// Thanks is shown after the request finishes, whether or not it succeeded.
+		// Thanks is shown once the request has succeeded.
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			Debug.LogError("Connection failed: " + www.error);
+			yield break;
+		}
 		emailThanks.SetActive(true);
 		SelectContent((int)E_CONTENTS.MOREAPPS);
 	}

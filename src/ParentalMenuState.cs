@@ -36,6 +36,7 @@ public class ParentalMenuState : MonoBehaviour, IState {
 	}
 
 	public void OkCLick(){
+		if (EventSystem.current.currentSelectedGameObject == null) return;
 		GameObject currSelected = EventSystem.current.currentSelectedGameObject;
 		Button button = currSelected.GetComponent<Button> ();
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class RateusStarController : MonoBehaviour
+public class RateusStarController : MonoBehaviour, IParentalGateCallback
 {
     private enum PG_ACTION
     {
@@ -105,6 +105,7 @@ public class RateusStarController : MonoBehaviour
     public void OpenRateus()
     {
         popup.SetActive(true);
+        PlayerPrefs.SetString(KEY_LAST_DATE, System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
         if (animator.isActiveAndEnabled)
             animator.SetTrigger(ANIM_TRIGGER_RESET);
@@ -112,8 +113,6 @@ public class RateusStarController : MonoBehaviour
 
     public void CloseRateus()
     {
-        PlayerPrefs.GetString(KEY_LAST_DATE, System.DateTime.Now.ToString());
-
         if (animator.isActiveAndEnabled)
             animator.SetTrigger(ANIM_TRIGGER_RESET);
 
@@ -124,14 +123,14 @@ public class RateusStarController : MonoBehaviour
     {
         PlayerPrefs.SetInt(KEY_DONT_SHOW, 1);
         pgAction = PG_ACTION.RATEUS;
-        ParentalGateCallback_Correct();
+        ParentalGateController.s_instance.OpenParentalGate(this);
     }
 
     public void OnClick_SendEmail()
     {
         PlayerPrefs.SetInt(KEY_DONT_SHOW, 1);
         pgAction = PG_ACTION.EMAIL;
-        ParentalGateCallback_Correct();
+        ParentalGateController.s_instance.OpenParentalGate(this);
     }
 
     private void OpenLowRated()

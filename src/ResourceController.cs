@@ -71,7 +71,7 @@ public class ResourceController : MonoBehaviour {
 
     public string GetTextFile(string path){
         TextAsset txt = Resources.Load(path) as TextAsset;
-        return txt.text;
+        return txt == null ? null : txt.text;
     }
 
     public Texture2D GetTexture(string path){

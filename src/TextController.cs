@@ -27,6 +27,7 @@ public class TextController : MonoBehaviour {
 
         if (!texts.HasField (textID)) {
             Debug.LogError("Can't find textID: "+textID);
+            return textID;
         }
 
         string str = texts.GetField(textID).str;

@@ -32,12 +32,12 @@ public class VideoController : MonoBehaviour {
    /// Indexed by (int)E_SERVER_COMM starting at ALL = 0, so entries must stay in the enum's order.
    /// Adding an enum value means adding an entry here and in cacheJSONS.
    /// </summary>
-   readonly string[] uriDirection =   {"/allv2", "/channelv2/", "/playlist/", "video/", "/add", "/searchv2/", "/updateUserInfo", "/viewvideo", "/remove"};
+   readonly string[] uriDirection =   {"/allv2", "/channelv2/", "/playlist/", "/video/", "/add", "/searchv2/", "/updateUserInfo", "/viewvideo", "/remove"};
    /// <summary>
    /// These are key prefixes for the stored cache, indexed like uriDirection. The kinds marked "-"
-   /// all share the same "-data", "-daID", "-time" and "-dirt" keys.
+   /// are never stored.
    /// </summary>
-   readonly string[] cacheJSONS   = {"cache-json-all-", "cache-json-channel-", "cache-json-playlist-", "-", "-", "cache-json-search-","-","-","-"};
+   readonly string[] cacheJSONS   = {"cache-json-all-", "cache-json-channel-", "cache-json-playlist-", "cache-json-video-", "cache-json-add-", "cache-json-search-","cache-json-update-","-","-"};
    const float CACHE_MAX_HOURS = 2; 
 
 
@@ -47,6 +47,7 @@ public class VideoController : MonoBehaviour {
    Queue<ThumbQueue>                                   thumbsQueue = new Queue<ThumbQueue>();
    Queue<AvatarQueue>                                  avatarsQueue = new Queue<AvatarQueue>();
    bool                                                downloadingImages = false;
+   Coroutine                                           downloadRoutine;
 
    YoutubeVideo                                        youtubeVideo;
 
@@ -125,8 +126,9 @@ public class VideoController : MonoBehaviour {
       else
       {
          serverData[(int)serverComm] = cacheData;
-         // hook is not null-checked on this path, unlike the ALL branch above.
-         hook.OnServerDataRetrieved();
+         if (hook != null) {
+            hook.OnServerDataRetrieved();
+         }
       }
    }
 
@@ -182,15 +184,15 @@ public class VideoController : MonoBehaviour {
             // GET request kinds drop the form and put their parameters in the path. A null
             // postData selects the GET constructor below.
             postData = null;
-            uri += WWW.EscapeURL(data[0]) + "/" + WWW.EscapeURL(deviceId);
+            uri += data[0] + "/" + WWW.EscapeURL(deviceId);
          } break;
          case E_SERVER_COMM.CHANNEL: {
             postData = null;
-            uri += WWW.EscapeURL(data[0]);
+            uri += data[0];
          } break;
          case E_SERVER_COMM.PLAYLIST: {
             postData = null;
-            uri += WWW.EscapeURL(data[0]);
+            uri += data[0];
          } break;
          case E_SERVER_COMM.REMOVE: {
             postData.AddField("youtube_id", data[0]);
@@ -226,9 +228,9 @@ public class VideoController : MonoBehaviour {
          }
          SetCacheData(serverComm, jsonData, dataID);
 
-         if (callForCache) {
+         if (callForCache && hook != null) {
             hook.OnServerDataRetrieved();
-         } else {
+         } else if (hook != null) {
             hook.OnServerDataRetrievedForCache();
          }
       }
@@ -354,7 +356,7 @@ public class VideoController : MonoBehaviour {
       // The downloadingImages flag keeps a single download loop running. Items enqueued while the
       // loop runs are picked up by that loop.
       if (!downloadingImages) {
-         StartCoroutine(DownloadQueuedMedia()); 
+         downloadRoutine = StartCoroutine(DownloadQueuedMedia()); 
       }
    }
 #endregion
@@ -394,7 +396,7 @@ public class VideoController : MonoBehaviour {
       }
 
       if (!downloadingImages) {
-         StartCoroutine(DownloadQueuedMedia());
+         downloadRoutine = StartCoroutine(DownloadQueuedMedia());
       }
    }
    /// <summary>
@@ -436,7 +438,7 @@ public class VideoController : MonoBehaviour {
             if (!IsAvatarOnQueue(channelId)) {
                // The placeholder is reserved before the channel request is awaited, so a parallel
                // preview for the same channel waits instead of issuing its own request. If that
-               // request fails, the placeholder stays null.
+               // request fails or finds no channel, the placeholder is dropped again.
                avatarCache.Add(channelId, null);
                www = GetYTChannelInfo(channelId);
                yield return www;
@@ -444,6 +446,7 @@ public class VideoController : MonoBehaviour {
                if(!string.IsNullOrEmpty(www.error))
                {
                   Debug.LogError("Connection failed: " + www.error);
+                  avatarCache.Remove(channelId);
                   yield break;
                }
                
@@ -454,8 +457,10 @@ public class VideoController : MonoBehaviour {
                   avatarsQueue.Enqueue(new AvatarQueue(item.GetField("snippet").GetField("thumbnails").GetField("default").GetField("url").str.Replace("\\",string.Empty), channelId, hook));
 
                   if (!downloadingImages) {
-                     StartCoroutine(DownloadQueuedMedia());
+                     downloadRoutine = StartCoroutine(DownloadQueuedMedia());
                   }
+               } else {
+                  avatarCache.Remove(channelId);
                }
             } else {
                FillAvatarFromCache(channelId, hook);
@@ -534,6 +539,7 @@ public class VideoController : MonoBehaviour {
                if(!string.IsNullOrEmpty(www.error))
                {
                   Debug.LogError("Connection failed: " + www.error);
+                  avatarCache.Remove(channelId);
                } else {
                   json = new JSONObject(www.text);
                   items = json.GetField("items");
@@ -544,8 +550,10 @@ public class VideoController : MonoBehaviour {
                      avatarsQueue.Enqueue(new AvatarQueue(item.GetField("snippet").GetField("thumbnails").GetField("default").GetField("url").str.Replace("\\",string.Empty), channelId, hook));
                      
                      if (!downloadingImages) {
-                        StartCoroutine(DownloadQueuedMedia());
+                        downloadRoutine = StartCoroutine(DownloadQueuedMedia());
                      }
+                  } else {
+                     avatarCache.Remove(channelId);
                   }
                }
             } else {
@@ -635,12 +643,16 @@ public class VideoController : MonoBehaviour {
    public void StopDownloadingQueuedMedia() {
       avatarsQueue.Clear();
       thumbsQueue.Clear();
-      StopCoroutine(DownloadQueuedMedia());
+      if (downloadRoutine != null) {
+         StopCoroutine(downloadRoutine);
+      }
+      downloadingImages = false;
    }
 
    /// <summary>
    /// Each pass prefers thumbnails, so avatars are only downloaded once the thumbnail queue is
-   /// empty. The flag is set inside the loop and cleared only after both queues are drained.
+   /// empty. The flag is set inside the loop and cleared after both queues are drained, or when
+   /// StopDownloadingQueuedMedia stops the loop.
    /// </summary>
    private IEnumerator DownloadQueuedMedia() {
       
@@ -670,9 +682,10 @@ public class VideoController : MonoBehaviour {
             www = new WWW(avatar.uri);
             yield return www;
             
-            // On failure, the avatarCache entry stays null and waiting loaders are not notified.
-            // Only the loader that queued the avatar gets null.
+            // On failure, the placeholder is dropped so that a later preview of the channel asks
+            // again, and waiting loaders get its avatar then. Only the loader that queued it gets null.
             if(!string.IsNullOrEmpty(www.error)) {
+               avatarCache.Remove(avatar.channelId);
                if (avatar != null && avatar.hook != null) {
                   avatar.hook.OnAvatarDownload(null);
                }

@@ -99,7 +99,7 @@ public class VideoElement : MonoBehaviour, IYoutubePreviewLoader
         avatar.color = Color.white;
 
         // With title, thumb and userImg plus duration or count, the preview is built from this
-        // data. Otherwise GetPreview fetches it, which also reads the "type" field.
+        // data. Otherwise GetPreview fetches it for the element's type.
         if (jsonData.HasField("title") && jsonData.HasField("thumb") && jsonData.HasField("userImg")) {
             if (jsonData.HasField("duration") || jsonData.HasField("count")) {
                 string title = System.Text.RegularExpressions.Regex.Unescape (jsonData.GetField ("title").str);
@@ -131,12 +131,12 @@ public class VideoElement : MonoBehaviour, IYoutubePreviewLoader
                 }
 
             } else {
-                StartCoroutine (VideoController.s_instance.GetPreview(jsonData.GetField ("youtube_id").str, jsonData.GetField ("type").str, this));
+                StartCoroutine (VideoController.s_instance.GetPreview(jsonData.GetField ("youtube_id").str, elementType.ToString().ToLower(), this));
 
 
             }
         } else {
-            StartCoroutine (VideoController.s_instance.GetPreview(jsonData.GetField ("youtube_id").str, jsonData.GetField ("type").str, this));
+            StartCoroutine (VideoController.s_instance.GetPreview(jsonData.GetField ("youtube_id").str, elementType.ToString().ToLower(), this));
 
         }    
     }

@@ -52,7 +52,9 @@ public class JobTests : World
 	{
 		Seed(V("vidLearn001", "learn"), V("vidLearn002", "learn"), U("vidUserAdd1", "play"), U("UCpenguinParadeTv0000001", "songs", "channel"), U("PLsingAlongSongs01", "handmade", "playlist"),
 			"{\"youtube_id\":\"UChappyPlaytimeFriends01\",\"user_id\":\"1\",\"weight\":\"3\",\"category\":\"play\",\"type\":\"channel\",\"title\":\"Happy Playtime Friends\","
-			+ "\"thumb\":\"http://img.example/thumb/v.png\",\"userImg\":\"http://img.example/avatar/UChappyPlaytimeFriends01.png\",\"channelId\":\"UChappyPlaytimeFriends01\",\"count\":4}");
+			+ "\"thumb\":\"http://img.example/thumb/v.png\",\"userImg\":\"http://img.example/avatar/UChappyPlaytimeFriends01.png\",\"channelId\":\"UChappyPlaytimeFriends01\",\"count\":4}",
+			"{\"youtube_id\":\"vidPlay0002\",\"user_id\":\"1\",\"weight\":\"5\",\"category\":\"play\"}",
+			"{\"youtube_id\":\"vidCraft001\",\"user_id\":\"1\",\"weight\":\"1\",\"category\":\"handmade\",\"title\":\"x\",\"thumb\":\"http://img.example/thumb/x.png\",\"userImg\":\"http://img.example/avatar/x.png\"}");
 		Load("MainMenu", 1);
 		var a = Get<VideoElement>(Content + "vidLearn001");
 		Assert.Equal("0:03:20", Txt(Content + "vidLearn001/Mask/Thumbnail/Information/Duration/Text"));
@@ -70,6 +72,8 @@ public class JobTests : World
 		Assert.Equal("2 videos", Txt(Content + "PLsingAlongSongs01/Mask/Thumbnail/Information/Items/Text"));
 		Assert.Equal("4 videos", Txt(Content + "UChappyPlaytimeFriends01/Mask/Thumbnail/Information/Items/Text"));
 		Assert.Equal("Happy Playtime Friends", Txt(Content + "UChappyPlaytimeFriends01/Mask/Thumbnail/Information/Title"));
+		Assert.Equal("Building a Big Block Tower", Txt(Content + "vidPlay0002/Mask/Thumbnail/Information/Title"));
+		Assert.Equal("Paper Boats for Rainy Days", Txt(Content + "vidCraft001/Mask/Thumbnail/Information/Title"));
 	}
 
 	[Fact]
@@ -124,6 +128,12 @@ public class JobTests : World
 		Wait(1);
 		Assert.Equal(paused, slider.value);
 		Tap(player.transform.Find("Controls/Panel/PlayPause").gameObject);
+		Down(slider.gameObject);
+		float held = slider.value;
+		Wait(2);
+		Up(slider.gameObject);
+		Wait(0.1f);
+		Assert.True(slider.value > held + 1500);
 		Wait(27);
 		Down(slider.gameObject);
 		slider.value = 199000;
@@ -288,6 +298,7 @@ public class JobTests : World
 		Wait(1);
 		Assert.Equal((int)TextController.E_LANGUAGE.DEUTSCH, PlayerPrefs.GetInt("key_language"));
 		Assert.Equal("Lernen", Txt("MainMenu/Categories/Learn/Text"));
+		Assert.Equal("no-such-text", GameController.textController.GetText("no-such-text"));
 		Assert.Single(Got("/api/videos/allv2 lang=DE"));
 		Assert.Equal(1, PlayerPrefs.GetInt("cache-json-channel-dirt"));
 		Assert.Equal(1, PlayerPrefs.GetInt("cache-json-playlist-dirt"));
@@ -385,17 +396,26 @@ public class JobTests : World
 		Assert.True(On("RateusStar/Popup"));
 		Assert.Equal(RateusStarController.Instance.themeColor, Get<Image>("RateusStar/Popup/Header").color);
 		Assert.Equal("Do you enjoy the app?", Txt("RateusStar/Popup/Title"));
+		Tap("RateusStar/Popup/Later");
+		Start(keep: true);
+		Load("MainMenu");
+		Assert.False(On("RateusStar/Popup"));
+		RateusStarController.Instance.OpenRateus();
 		var animator = Get<Animator>("RateusStar/Popup");
 		Tap("RateusStar/Popup/Stars/Star1");
 		Assert.Equal("RateLow", animator.lastTrigger);
 		Tap("RateusStar/Popup/Low/Email");
+		Assert.False(Said("OpenURL"));
+		Solve();
 		Assert.True(Said("OpenURL: mailto:feedback@studio.example?subject=App"));
 		Assert.False(On("RateusStar/Popup"));
 		RateusStarController.Instance.OpenRateus();
 		Tap("RateusStar/Popup/Stars/Star4");
 		Assert.Equal("RateHigh", animator.lastTrigger);
 		Tap("RateusStar/Popup/High/Rate");
+		Solve();
 		Assert.True(Said("OpenURL: www.google.com"));
+		PlayerPrefs.SetString("rateus-star-last-time", InvariantAgo(100));
 		Start(keep: true);
 		Load("MainMenu");
 		Assert.False(On("RateusStar/Popup"));
@@ -464,6 +484,10 @@ public class JobTests : World
 		var state = () => InputStateMachine.Instance.GetCurrentState();
 		Wait(1);
 		Assert.Same(Go(Content + "vidLearn002"), EventSystem.current.currentSelectedGameObject);
+		EventSystem.current.SetSelectedGameObject(null);
+		Engine.PressKey(KeyCode.JoystickButton14);
+		Wait(0.2f);
+		Assert.False(Said("Exception"));
 		var video = Go(Content + "vidFavor001");
 		video.GetComponent<Selectable>().Select();
 		Wait(2);
@@ -584,19 +608,24 @@ public class JobTests : World
 		var videos = VideoController.s_instance;
 		var hook = new Hook();
 		string device = SystemInfo.deviceUniqueIdentifier;
-		videos.RetrieveData(E.SEARCH, hook, new[] { "frog" });
+		videos.RetrieveData(E.SEARCH, hook, new[] { "happy frog" });
 		Wait(0.1f);
 		Assert.Equal("vidSongs001", videos.GetData(E.SEARCH).list.Single().GetField("youtube_id").str);
 		videos.RetrieveData(E.SEARCH, hook, new[] { "frog" });
-		Assert.Equal(2, hook.data);
+		Wait(0.1f);
+		videos.RetrieveData(E.SEARCH, hook, new[] { "frog" });
+		Assert.Equal(3, hook.data);
 		Assert.Single(Got("GET admin.videoserver.example /api/videos/searchv2/frog/" + device));
-		videos.RetrieveData(E.UPDATE_USR, hook);
 		videos.RetrieveData(E.ADD, hook, new[] { "vidUserAdd1", "video", "songs" });
 		Wait(0.1f);
+		videos.RetrieveData(E.UPDATE_USR, hook);
+		videos.RetrieveData(E.VIDEO, hook);
+		Wait(0.1f);
 		Assert.Single(Got("/api/videos/updateUserInfo lang=EN&device_id=" + device));
+		Assert.Single(Got("GET admin.videoserver.example /api/videos/video/"));
 		Assert.Single(Got("/api/videos/add youtube_id=vidUserAdd1&type=video&category=songs&device_id=" + device));
 		Assert.Equal(1, PlayerPrefs.GetInt("cache-json-all-dirt"));
-		Assert.Equal(4, hook.data);
+		Assert.Equal(5, hook.data);
 	}
 
 	[Fact]
@@ -608,6 +637,7 @@ public class JobTests : World
 		var colour = owl.GetComponent<OwlColor>().color;
 		Assert.NotEqual(Color.white, colour);
 		Assert.All(new[] { "Wing1", "Wing2", "Detail/Color" }, p => Assert.Equal(colour, owl.transform.Find(p).GetComponent<Image>().color));
+		Assert.Null(GameController.resourceController.GetTextFile("Texts/none"));
 		Tap(Content + "vidLearn001");
 		Assert.False(VideoWaiterController.s_instance.loading.activeSelf);
 		Assert.True(BelvanorVideoPlayer.Instance.isPlaying());

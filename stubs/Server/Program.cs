@@ -103,7 +103,7 @@ public class BackendServer
         }
         string host = q.Url.Host, body = new StreamReader(q.InputStream).ReadToEnd();
         string line = q.HttpMethod + " " + host + " " + q.RawUrl + (body.Length > 0 ? " " + (body.StartsWith("{") ? body : WebUtility.UrlDecode(body)) : "");
-        string[] seg = q.RawUrl.Split('?')[0].Split('/').Select(s => WebUtility.UrlDecode(WebUtility.UrlDecode(s))).ToArray();
+        string[] seg = q.RawUrl.Split('?')[0].Split('/').Select(s => WebUtility.UrlDecode(s)).ToArray();
         byte[] png = null;
         JsonNode json = null;
         Log?.Invoke(line);
