@@ -36,8 +36,8 @@ public class ParentalMenuState : MonoBehaviour, IState {
 	}
 
 	public void OkCLick(){
-		if (EventSystem.current.currentSelectedGameObject == null) return;
 		GameObject currSelected = EventSystem.current.currentSelectedGameObject;
+		if (currSelected == null) return;
 		Button button = currSelected.GetComponent<Button> ();
 
 		button.onClick.Invoke ();
