@@ -227,7 +227,7 @@ public class DigitalLibrary : MonoBehaviour
 		for (int x = 0; x < booksInfo.Length; x++) {
 			// Names must be unique in a list, because Dictionary.Add throws on a repeated key.
 			books.Add (booksInfo[x].name, booksInfo [x]);
-			GameObject shelvElement = (GameObject)Instantiate (shelveElementPrefab);
+			GameObject shelvElement = Instantiate (shelveElementPrefab);
 			// Items go in groups of seven: 0–1 to shelf1, 2–4 to shelf2, 5–6 to shelf3. For
 			// example, index 9 gives 9 % 7 = 2, so shelf2. Each item also adds a spacer to the
 			// same shelf, before the item on shelf2 and after it on the others.
@@ -252,7 +252,7 @@ public class DigitalLibrary : MonoBehaviour
 	{
 		for (int x = 0; x < appsInfo.Length; x++) {
 			apps.Add (appsInfo[x].name, appsInfo [x]);
-			GameObject shelvElement = (GameObject)Instantiate (shelveElementPrefab);
+			GameObject shelvElement = Instantiate (shelveElementPrefab);
 			shelvElement.transform.SetParent (shelfApps);
 			shelvElement.GetComponent<DigitalLibraryElement> ().Setup (appsInfo [x], this, true);
 			shelvElement.transform.localScale = new Vector3 (1, 1, 1);
@@ -264,7 +264,7 @@ public class DigitalLibrary : MonoBehaviour
 
 	private void InstantiateNewShelfEmpty (Transform shelf)
 	{
-		var go = (GameObject)Instantiate (shelfEmpty);
+		var go = Instantiate (shelfEmpty);
 		go.transform.SetParent (shelf);
 		go.transform.localScale = new Vector3 (1, 1, 1);
 	}
@@ -352,7 +352,7 @@ public class DigitalLibrary : MonoBehaviour
 		}
 		
 		// The size is stored as "width height" with one space, for example "512 384".
-		File.WriteAllText (configFilePath, (textureWidth + " " + textureHeight).ToString ());
+		File.WriteAllText (configFilePath, textureWidth + " " + textureHeight);
 		File.WriteAllBytes (textureFilePath, texture.EncodeToPNG ());
 	}
 	

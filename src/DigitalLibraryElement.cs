@@ -64,7 +64,7 @@ public class DigitalLibraryElement : MonoBehaviour, IParentalGateCallback
 
 		// The width follows the sprite's aspect at the prefab's height. For example, a 300x400
 		// sprite at height 200 gets width 150.
-		float ratio = (float)sprite.rect.width / sprite.rect.height;
+		float ratio = sprite.rect.width / sprite.rect.height;
 		layoutElement.preferredWidth = layoutElement.preferredHeight * ratio;
 		GetComponent<Image> ().sprite = sprite;
 	}

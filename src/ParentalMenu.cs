@@ -230,7 +230,7 @@ public class ParentalMenu : MonoBehaviour
 
 		string jsonString = json.ToString();
 		// ASCII encoding turns non-ASCII characters in the address into '?'.
-		byte[] jsonByte = Encoding.ASCII.GetBytes(jsonString.ToCharArray());
+		byte[] jsonByte = Encoding.ASCII.GetBytes(jsonString);
 
 		WWW www = new WWW(url, jsonByte);
 		yield return www;

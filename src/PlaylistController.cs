@@ -69,7 +69,7 @@ public class PlaylistController : MonoBehaviour, IServerHook
 
 		} else if (this._vePutInContainer) {
 			this._vePutInContainer = false;
-			GameObject ve2 = (GameObject)Instantiate(this.prefabVideoElementSmall);
+			GameObject ve2 = Instantiate(this.prefabVideoElementSmall);
 			ve2.GetComponent<RectTransform>().SetParent(this._veContainer.GetComponent<RectTransform>());
 			ve2.GetComponent<RectTransform>().localScale = Vector3.one;
 			ve2.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
@@ -86,14 +86,14 @@ public class PlaylistController : MonoBehaviour, IServerHook
 				return this.AddVideoElementSingle();
 
 			}else {
-				this._veContainer = (GameObject)Instantiate(this.prefabVideoContainer);
+				this._veContainer = Instantiate(this.prefabVideoContainer);
 				this._veContainer.GetComponent<RectTransform>().SetParent(this.scroll.content);
 				this._veContainer.GetComponent<RectTransform>().localScale = Vector3.one;
 				this._veContainer.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
 				this._vePutInContainer = true;
 
-				GameObject ve = (GameObject)Instantiate(this.prefabVideoElementSmall);
+				GameObject ve = Instantiate(this.prefabVideoElementSmall);
 				ve.GetComponent<RectTransform>().SetParent(this._veContainer.GetComponent<RectTransform>());
 				ve.GetComponent<RectTransform>().localScale = Vector3.one;
 				ve.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
@@ -112,7 +112,7 @@ public class PlaylistController : MonoBehaviour, IServerHook
 		this._veForceSingle = false;
 		this._veContainerCounter = 0;
 
-		GameObject ve = (GameObject)Instantiate(this.prefabVideoElement);
+		GameObject ve = Instantiate(this.prefabVideoElement);
 		ve.GetComponent<RectTransform>().SetParent(this.scroll.content);
 		ve.GetComponent<RectTransform>().localScale = Vector3.one;
 		ve.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;

@@ -84,7 +84,7 @@ public class StickyScrollRect : ScrollRect {
 		} else if (section == size-1) {
 			desiredPosition = 1;
 		}else{
-			desiredPosition = (float)section*sectionSize;
+			desiredPosition = section*sectionSize;
 		}
 		
 		if (instant) {
