@@ -42,7 +42,7 @@ public class AnalyticsController : MonoBehaviour
     {
         string eventName = GetEventName(trackEvent);
         var eventValue = new Dictionary<string, object>() { { eventName, value } };
-        AnalyticsResult customEvent = Analytics.CustomEvent(GetEventName(trackEvent), eventValue);
+        AnalyticsResult customEvent = Analytics.CustomEvent(eventName, eventValue);
             
         Debug.Log("Unity Analytics info sent: " + customEvent.ToString());
     }
@@ -51,14 +51,13 @@ public class AnalyticsController : MonoBehaviour
     {
         string eventName = GetEventName(trackEvent);
         var eventValue = new Dictionary<string, object>() { { eventName, value } };
-        AnalyticsResult customEvent = Analytics.CustomEvent(GetEventName(trackEvent), eventValue);
+        AnalyticsResult customEvent = Analytics.CustomEvent(eventName, eventValue);
 
         Debug.Log("Unity Analytics info sent: " + customEvent.ToString());
     }
 
     private static string GetEventName( AnalyticsController.TRACK_EVENT trackEvent )
     {
-        string result = trackEvent.ToString();
-        return result;
+        return trackEvent.ToString();
     }
 }

@@ -112,11 +112,9 @@ public class InputStateMachine : MonoBehaviour {
 
 			yield return new WaitForSeconds(0.1f);
 
-			var targetSizeDelta = targetRect.rect;
-
 			// A target of 200x80 gives destination (-100, 40): half the width left and half the
 			// height up.
-			Vector2 dest = new Vector2(-targetSizeDelta.width/2, targetRect.rect.height/2);
+			Vector2 dest = new Vector2(-targetRect.rect.width/2, targetRect.rect.height/2);
 			inputCursor.SetDestination(dest);
 		}
 	}

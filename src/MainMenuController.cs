@@ -153,10 +153,9 @@ public class MainMenuController : MonoBehaviour, IServerHook, IParentalGateCallb
 		
 		// Sorting mutates json.list in place; the loop below reads json.list, so it sees the
 		// sorted order.
-		System.Collections.Generic.List<JSONObject> l = json.list;
 		// Order is category, then user_id, then weight; user_id and weight are compared as
 		// strings, so "10" sorts before "9".
-		l.Sort(delegate(JSONObject p1, JSONObject p2) {
+		json.list.Sort(delegate(JSONObject p1, JSONObject p2) {
 			int cat1 = (int)GetCategory(p1.GetField("category").str);
 			int cat2 = (int)GetCategory(p2.GetField("category").str);
 			if(cat1 != cat2)

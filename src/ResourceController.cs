@@ -21,8 +21,7 @@ public class ResourceController : MonoBehaviour {
     }
 
     public AudioClip GetMusicAsset(string fileName){
-        AudioClip resource = Resources.Load(PATH_MUSIC + fileName) as AudioClip;
-        return resource;
+        return Resources.Load(PATH_MUSIC + fileName) as AudioClip;
     }
     
     public AudioClip GetVoiceAsset(string fileName, string languagePrefix) {
@@ -30,20 +29,17 @@ public class ResourceController : MonoBehaviour {
         // "Audio/Voice/EN/hello".
         string path = PATH_VOICE + languagePrefix + "/";
 
-        AudioClip resource = Resources.Load(path + fileName) as AudioClip;
-        return resource;
+        return Resources.Load(path + fileName) as AudioClip;
     }
 
     public AudioClip GetSoundAsset(string fileName){
-        AudioClip resource = Resources.Load (PATH_SOUND + fileName) as AudioClip;
-        return resource;
+        return Resources.Load (PATH_SOUND + fileName) as AudioClip;
     }
     
     public AudioClip GetSoundAssetLocalized(string fileName, string languagePrefix){
         string character_audio = "KnowMoreAboutCharacters/";
         string path = PATH_SOUND + character_audio + languagePrefix + "/";
-        AudioClip resource = Resources.Load (path + fileName) as AudioClip;
-        return resource;
+        return Resources.Load (path + fileName) as AudioClip;
     }
     
     public JSONObject GetTexts(){
@@ -53,20 +49,17 @@ public class ResourceController : MonoBehaviour {
             string path = PATH_TEXTS + TextController.GetLanguagePrefix(GameController.dataController.GetLanguage()) + "/" + TEXTS_FILENAME;
             TextAsset txt = Resources.Load(path) as TextAsset;
             // The texts file must exist for the current language.
-            string str = txt.text;
-            textsCache = new JSONObject(str);
+            textsCache = new JSONObject(txt.text);
         }
         return textsCache;
     }
 
     public Sprite GetSprite(string path){
-        Sprite resource = Resources.Load<Sprite>(path);
-        return resource;
+        return Resources.Load<Sprite>(path);
     }
 
     public Sprite GetSpriteLegacy(string fileName){
-        Sprite resource = Resources.Load<Sprite>(PATH_SPRITE + fileName);
-        return resource;
+        return Resources.Load<Sprite>(PATH_SPRITE + fileName);
     }
 
     public string GetTextFile(string path){
@@ -84,7 +77,6 @@ public class ResourceController : MonoBehaviour {
     /// </summary>
     public JSONObject GetJSON(string path){
         TextAsset txt = Resources.Load(path) as TextAsset;
-        string str = txt.text;
-        return new JSONObject(str);
+        return new JSONObject(txt.text);
     }
 }

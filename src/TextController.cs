@@ -32,7 +32,7 @@ public class TextController : MonoBehaviour {
 
         string str = texts.GetField(textID).str;
         // Turns literal backslash-n sequences from the JSON into real line breaks.
-        string parsedStr = str.Replace("\\n", '\n'.ToString());
+        string parsedStr = str.Replace("\\n", "\n");
 
         if(firstUppercase){
             // make first letter uppercase

@@ -65,14 +65,12 @@ public class VideoElement : MonoBehaviour, IYoutubePreviewLoader
             case ELEMENT_TYPE.CHANNEL:
                 typeName.text = GameController.textController.GetText("channel", true);
                 durationGraphic.SetActive(false);
-                string videosText = "- videos";
-                itemsGraphic.GetComponentInChildren<Text>().text = videosText;
+                itemsGraphic.GetComponentInChildren<Text>().text = "- videos";
                 break;
             case ELEMENT_TYPE.PLAYLIST:
                 typeName.text = GameController.textController.GetText("playlist", true);
                 durationGraphic.SetActive(false);
-                string channelsText = "- videos";
-                itemsGraphic.GetComponentInChildren<Text>().text = channelsText;
+                itemsGraphic.GetComponentInChildren<Text>().text = "- videos";
                 break;
         }
 
