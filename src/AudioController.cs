@@ -54,7 +54,7 @@ public class AudioController : MonoBehaviour {
         }
     }
     
-    public void PlaySound2(string soundName)
+    public void PlaySoundLocalized(string soundName)
     {
         updateVolume();
         

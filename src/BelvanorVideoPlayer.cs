@@ -246,11 +246,11 @@ public class BelvanorVideoPlayer : MonoBehaviour
         while (Instance.consoleLog.Count > 10)
             Instance.consoleLog.RemoveAt(0);
 
-        string textley = string.Empty;
+        string logText = string.Empty;
         for (int i = 0; i < Instance.consoleLog.Count; i++)
-            textley += "\n" + Instance.consoleLog[i];
+            logText += "\n" + Instance.consoleLog[i];
 
-        Instance.consoleText.text = textley + "\n" + "> ...";
+        Instance.consoleText.text = logText + "\n" + "> ...";
     }
 
     public bool isPlaying()

@@ -71,9 +71,9 @@ public class InputStateMachine : MonoBehaviour {
 	
 	static void InstanceRequired(){
 		if(!_instance){
-			GameObject __instanceObject = new GameObject("InputStateMachine");
-			_instance = __instanceObject.AddComponent<InputStateMachine>();
-			DontDestroyOnLoad(__instanceObject);
+			GameObject instanceObject = new GameObject("InputStateMachine");
+			_instance = instanceObject.AddComponent<InputStateMachine>();
+			DontDestroyOnLoad(instanceObject);
 		}
 	}
 	

@@ -324,9 +324,9 @@ public class VideoController : MonoBehaviour {
    /// <summary>
    /// The view count is sent in parallel and does not delay or affect the returned value.
    /// </summary>
-   public string RequestVideo( string gate, int quality=360) {
-      StartCoroutine(SendVideoView(gate));
-      return youtubeVideo.RequestVideo(gate,quality);
+   public string RequestVideo( string youtubeId, int quality=360) {
+      StartCoroutine(SendVideoView(youtubeId));
+      return youtubeVideo.RequestVideo(youtubeId,quality);
    }
 
    public IEnumerator SendVideoView(string youtubeId) {

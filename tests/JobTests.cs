@@ -579,7 +579,7 @@ public class JobTests : World
 		var audio = GameController.audioController;
 		audio.PlayMusic("theme");
 		audio.PlayVoice("hello");
-		audio.PlaySound2("owl");
+		audio.PlaySoundLocalized("owl");
 		Assert.Same(music, audio.musicAudioSource.clip);
 		Assert.Same(voice, audio.voiceAudioSource.clip);
 		Assert.Same(sound, audio.soundAudioSource[0].clip);
