@@ -48,12 +48,12 @@ public class BelvanorLoader : MonoBehaviour
     {
         Animator animator = gameObject.GetComponentInChildren<Animator>();
         if (showIndicator)
-            animator.SetTrigger("Show");
+            animator.SetTrigger(BelvanorLoaderDatabase.TRIGGER_SHOW);
 
         AsyncOperation loading = SceneManager.LoadSceneAsync(name);
         yield return loading;
 
         if (showIndicator)
-            animator.SetTrigger("Hide");
+            animator.SetTrigger(BelvanorLoaderDatabase.TRIGGER_HIDE);
     }
 }

@@ -297,14 +297,14 @@ public class MainMenuController : MonoBehaviour, IServerHook, IParentalGateCallb
 		Selectable goSelectable = go.GetComponent<Selectable>();
 		// Set the navigation up to the corresponding element on top
 		Selectable selectableUp = null;
-		// Case numbers follow the E_CATEGORIES order; any other index leaves selectOnUp null.
+		// Any other index leaves selectOnUp null.
 		switch (categoryIndex)
 		{
-			case 0: selectableUp = categoryLearn.GetComponent<Selectable>(); break;
-			case 1: selectableUp = categoryPlay.GetComponent<Selectable>(); break;
-			case 2: selectableUp = categorySong.GetComponent<Selectable>(); break;
-			case 3: selectableUp = categoryHandmade.GetComponent<Selectable>(); break;
-			case 4: selectableUp = categoryFavorites.GetComponent<Selectable>(); break;
+			case (int)E_CATEGORIES.LEARN: selectableUp = categoryLearn.GetComponent<Selectable>(); break;
+			case (int)E_CATEGORIES.PLAY: selectableUp = categoryPlay.GetComponent<Selectable>(); break;
+			case (int)E_CATEGORIES.SONGS: selectableUp = categorySong.GetComponent<Selectable>(); break;
+			case (int)E_CATEGORIES.HANDMADE: selectableUp = categoryHandmade.GetComponent<Selectable>(); break;
+			case (int)E_CATEGORIES.FAVORITES: selectableUp = categoryFavorites.GetComponent<Selectable>(); break;
 		}
 
 		// Change the navigation up settings for this selectable
@@ -528,19 +528,18 @@ public class MainMenuController : MonoBehaviour, IServerHook, IParentalGateCallb
 	}
 	
 	/// <summary>
-	/// Same mapping as GetCategory but logs unknown strings; both must follow the E_CATEGORIES
-	/// order.
+	/// Same mapping as GetCategory but logs unknown strings.
 	/// </summary>
 	private static int GetCategoryIndex(string category)
 	{
 		switch(category)
 		{
-		case "learn": return 0;
-		case "play": return 1;
-		case "songs": return 2;
-		case "handmade": return 3;
-		case "favorites": return 4;
-		default: Debug.LogError("Unknown category: "+category); return 0;
+		case "learn": return (int)E_CATEGORIES.LEARN;
+		case "play": return (int)E_CATEGORIES.PLAY;
+		case "songs": return (int)E_CATEGORIES.SONGS;
+		case "handmade": return (int)E_CATEGORIES.HANDMADE;
+		case "favorites": return (int)E_CATEGORIES.FAVORITES;
+		default: Debug.LogError("Unknown category: "+category); return (int)E_CATEGORIES.LEARN;
 		}
 	}
 

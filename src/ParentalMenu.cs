@@ -9,8 +9,7 @@ using System.Text;
 public class ParentalMenu : MonoBehaviour
 {
 	/// <summary>
-	/// SelectContent maps these to contents slots out of enum order (RATEUS is 1, LANGUAGE is 4);
-	/// DIGITALIB has no slot and only hides everything.
+	/// Each names its slot in contents; DIGITALIB has no slot and only hides everything.
 	/// </summary>
 	private enum E_CONTENTS {TIMER, RATEUS, EMAIL, MOREAPPS, LANGUAGE, DIGITALIB};
 
@@ -122,12 +121,12 @@ public class ParentalMenu : MonoBehaviour
 		{
 			case E_CONTENTS.TIMER:
 				AnalyticsController.TrackEvent(AnalyticsController.TRACK_EVENT.BUTTON_TIMER, 1);
-				contents[0].SetActive(true);
+				contents[(int)E_CONTENTS.TIMER].SetActive(true);
 				break;
 			
 			case E_CONTENTS.LANGUAGE:
 				AnalyticsController.TrackEvent(AnalyticsController.TRACK_EVENT.BUTTON_LANGUAGES, 1);
-				contents[4].SetActive(true);
+				contents[(int)E_CONTENTS.LANGUAGE].SetActive(true);
 				if (InputStateMachine.Compatible() && InputStateMachine.Instance != null)
 				{
 					// The first Button in the language menu gets focus before the input state
@@ -139,17 +138,17 @@ public class ParentalMenu : MonoBehaviour
 			
 			case E_CONTENTS.RATEUS:
 				AnalyticsController.TrackEvent(AnalyticsController.TRACK_EVENT.BUTTON_RATE_US, 1);
-				contents[1].SetActive(true);
+				contents[(int)E_CONTENTS.RATEUS].SetActive(true);
 				break;
 			
 			case E_CONTENTS.EMAIL:
 				AnalyticsController.TrackEvent(AnalyticsController.TRACK_EVENT.BUTTON_SUBSCRIBE, 1);
-				contents[2].SetActive(true);
+				contents[(int)E_CONTENTS.EMAIL].SetActive(true);
 				break;
 			
 			case E_CONTENTS.MOREAPPS:
 				AnalyticsController.TrackEvent(AnalyticsController.TRACK_EVENT.BUTTON_MORE_APPS, 1);
-				contents[3].SetActive(true);
+				contents[(int)E_CONTENTS.MOREAPPS].SetActive(true);
 				break;
 		}
 	}
